@@ -1,0 +1,159 @@
+using Domain.ReaderManager;
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml.Serialization;
+
+namespace Domain.ReaderManager
+{
+    /// <summary>
+    /// XML form of a reader message; the wire text of Params is "key=value" pairs joined by commas,
+    /// e.g. "ReaderId=3,HostelId=7".
+    /// </summary>
+    [XmlRoot("msg")]
+    public class XmlPacket
+    {
+        #region Properties
+
+        [XmlElement("sender")]
+        public string Sender { get; set; }
+        [XmlElement("target")]
+        public string Target { get; set; }
+        [XmlElement("topic")]
+        public string Topic { get; set; }
+        [XmlElement("command")]
+        public CommandsEnum Command { get; set; }
+        /// <summary>
+        /// Serializes through the string form, so ParamList is what actually holds the parameters;
+        /// commas or '=' inside a value cannot round-trip.
+        /// </summary>
+        [XmlElement("params")]
+        public string Params
+        {
+            get
+            {
+                return string.Join(",", ParamList.Select(x => x.Key + "=" + x.Value).ToArray());
+            }
+
+            set
+            {
+                // Setting replaces all parameters; null or empty leaves the list empty, and empty
+                // pairs such as from "a=1,,b=2" are skipped.
+                ParamList.Clear();
+                if (string.IsNullOrEmpty(value)) return;
+                List<string> prs = value.Split(',').ToList();
+                foreach (string pr in prs)
+                {
+                    if(!string.IsNullOrEmpty(pr))
+                        ParamList.Add(pr.Split('=')[0], pr.Split('=')[1]);
+                }
+            }
+        }
+        public XmlPacket()
+        {
+            // Must exist before the XmlSerializer assigns Params, since the setter writes into it.
+            ParamList = new Dictionary<string, string>();
+        }
+
+        [XmlIgnore]
+        public Dictionary<string, string> ParamList { get; set; }
+
+        /// <summary>
+        /// Combines ReaderId and the slash-separated Readers list, e.g. "4/5/6" gives 4,5,6; a
+        /// non-numeric ReaderId is dropped silently.
+        /// </summary>
+        [XmlIgnore]
+        public List<int> TargetReaders
+        {
+            get
+            {
+                List<int> targets = new List<int>();
+                if(ParamList.ContainsKey("ReaderId"))
+                {
+                    int newVal = 0;
+                    string val = ParamList["ReaderId"];
+                    if (int.TryParse(val, out newVal))
+                        targets.Add(newVal);
+                }
+                if (ParamList.ContainsKey("Readers"))
+                {
+                    string[] values = ParamList["Readers"].Split('/');
+                    foreach (string v in values)
+                        targets.Add(int.Parse(v));
+                }
+                return targets;
+            }
+        }
+
+        #endregion
+
+        #region Methods
+
+        /// <summary>
+        /// Returns an empty string rather than null for an absent key.
+        /// </summary>
+        public string GetParam(string ParName)
+        {
+            if (ParamList.ContainsKey(ParName))
+            {
+                return ParamList[ParName];
+            }
+            else return "";
+        }
+
+        /// <summary>
+        /// Built by concatenation, so values are not XML-escaped, and Topic is not written.
+        /// </summary>
+        public string ToXml()
+        {
+            string pars = Params;
+
+            string res = "<?xml version=\"1.0\" encoding=\"UTF-8\"?>";
+            res += "<msg>";
+            res += "<sender>" + Sender + "</sender>";
+            res += "<target>" + Target + "</target>";
+            res += "<command>" + Command + "</command>";
+            res += "<params>" + pars + "</params>";
+            res += "</msg>";
+            return res;
+        }
+
+        #endregion
+
+        /// <summary>
+        /// Slash-separated keys; the KeyList parameter must be present.
+        /// </summary>
+        [XmlIgnore]
+        public List<string> KeyList
+        {
+            get
+            {
+                var list= ParamList["KeyList"].Split('/').ToList();
+                return list;
+            }
+        }
+
+        [XmlIgnore]
+        public string Key
+        {
+            get
+            {
+                return ParamList["Key"];
+            }
+        }
+
+        /// <summary>
+        /// Yields 0 when HostelId is missing or not a number.
+        /// </summary>
+        [XmlIgnore]
+        public int HostelId
+        {
+            get
+            {
+                int hostelId = 0;
+                if (ParamList.ContainsKey("HostelId"))
+                    int.TryParse(ParamList["HostelId"], out hostelId);
+                return hostelId;
+            }
+        }
+    }
+}
