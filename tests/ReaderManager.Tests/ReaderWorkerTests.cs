@@ -29,9 +29,14 @@ namespace ReaderManager.Tests
             client.SubscribeAsync("ReaderManager/report").GetAwaiter().GetResult();
         }
 
-        private static XmlPacket Send(string command, string pars)
+        private static void Publish(string command, string pars)
         {
             client.PublishStringAsync("ReaderManager", "<msg><sender>Test</sender><command>" + command + "</command><params>" + pars + "</params></msg>").GetAwaiter().GetResult();
+        }
+
+        private static XmlPacket Send(string command, string pars)
+        {
+            Publish(command, pars);
             Assert.True(reports.TryTake(out XmlPacket report, TimeSpan.FromSeconds(10)), "no report");
             return report;
         }
@@ -68,7 +73,7 @@ namespace ReaderManager.Tests
         [Fact]
         public void OnlyRfidCommandsReachTheReaders()
         {
-            client.PublishStringAsync("ReaderManager", "<msg><command>LOGOUT</command><params>ReaderId=4</params></msg>").GetAwaiter().GetResult();
+            Publish("LOGOUT", "ReaderId=4");
             Assert.Equal(CommandsEnum.RFID_OPENDOOR, Send("RFID_OPENDOOR", "ReaderId=4").Command);
         }
     }
