@@ -22,13 +22,13 @@ namespace ReaderManager.Tests
         [Fact]
         public void ParamsSkipEmptyPairsAndRoundTrip()
         {
-            XmlPacket packet = Parse("RFID_ADDKEY", "a=1,,b=2");
+            XmlPacket packet = Parse("RFID_ADDKEY", "a=1&amp;2,,c,b=2");
             Assert.Equal(2, packet.ParamList.Count);
-            Assert.Equal("a=1,b=2", packet.Params);
+            Assert.Equal("a=1&2,b=2", packet.Params);
 
             XmlPacket back = Parse(packet.ToXml());
             Assert.Equal(CommandsEnum.RFID_ADDKEY, back.Command);
-            Assert.Equal("a=1,b=2", back.Params);
+            Assert.Equal("a=1&2,b=2", back.Params);
 
             Assert.Empty(Parse("RFID_BEEP", "").ParamList);
             packet.Params = null;
@@ -39,7 +39,7 @@ namespace ReaderManager.Tests
         public void TargetReadersJoinReaderIdAndReaders()
         {
             Assert.Equal(new[] { 3, 4, 5 }, Parse("RFID_BEEP", "ReaderId=3,Readers=4/5").TargetReaders);
-            Assert.Equal(new[] { 4 }, Parse("RFID_BEEP", "ReaderId=x,Readers=4").TargetReaders);
+            Assert.Equal(new[] { 4 }, Parse("RFID_BEEP", "ReaderId=x,Readers=4/x/").TargetReaders);
         }
 
         [Fact]

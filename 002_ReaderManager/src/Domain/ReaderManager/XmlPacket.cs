@@ -1,6 +1,7 @@
 using Domain.ReaderManager;
 using System.Collections.Generic;
 using System.Linq;
+using System.Security;
 using System.Xml.Serialization;
 
 namespace Domain.ReaderManager
@@ -37,13 +38,13 @@ namespace Domain.ReaderManager
             set
             {
                 // Setting replaces all parameters; null or empty leaves the list empty, and empty
-                // pairs such as from "a=1,,b=2" are skipped.
+                // pairs such as from "a=1,,b=2", or pairs without '=', are skipped.
                 ParamList.Clear();
                 if (string.IsNullOrEmpty(value)) return;
                 List<string> prs = value.Split(',').ToList();
                 foreach (string pr in prs)
                 {
-                    if(!string.IsNullOrEmpty(pr))
+                    if(pr.Contains('='))
                         ParamList.Add(pr.Split('=')[0], pr.Split('=')[1]);
                 }
             }
@@ -59,7 +60,7 @@ namespace Domain.ReaderManager
 
         /// <summary>
         /// Combines ReaderId and the slash-separated Readers list, e.g. "4/5/6" gives 4,5,6; a
-        /// non-numeric ReaderId is dropped silently.
+        /// non-numeric ReaderId or Readers entry is dropped silently.
         /// </summary>
         [XmlIgnore]
         public List<int> TargetReaders
@@ -78,7 +79,8 @@ namespace Domain.ReaderManager
                 {
                     string[] values = ParamList["Readers"].Split('/');
                     foreach (string v in values)
-                        targets.Add(int.Parse(v));
+                        if (int.TryParse(v, out int reader))
+                            targets.Add(reader);
                 }
                 return targets;
             }
@@ -101,7 +103,7 @@ namespace Domain.ReaderManager
         }
 
         /// <summary>
-        /// Built by concatenation, so values are not XML-escaped, and Topic is not written.
+        /// Built by concatenation with XML-escaped values; Topic is not written.
         /// </summary>
         public string ToXml()
         {
@@ -109,10 +111,10 @@ namespace Domain.ReaderManager
 
             string res = "<?xml version=\"1.0\" encoding=\"UTF-8\"?>";
             res += "<msg>";
-            res += "<sender>" + Sender + "</sender>";
-            res += "<target>" + Target + "</target>";
+            res += "<sender>" + SecurityElement.Escape(Sender) + "</sender>";
+            res += "<target>" + SecurityElement.Escape(Target) + "</target>";
             res += "<command>" + Command + "</command>";
-            res += "<params>" + pars + "</params>";
+            res += "<params>" + SecurityElement.Escape(pars) + "</params>";
             res += "</msg>";
             return res;
         }
