@@ -1,4 +1,3 @@
-using Domain.ReaderManager;
 using System.Collections.Generic;
 using System.Linq;
 using System.Security;
@@ -32,7 +31,7 @@ namespace Domain.ReaderManager
         {
             get
             {
-                return string.Join(",", ParamList.Select(x => x.Key + "=" + x.Value).ToArray());
+                return string.Join(",", ParamList.Select(x => x.Key + "=" + x.Value));
             }
 
             set
@@ -41,8 +40,7 @@ namespace Domain.ReaderManager
                 // pairs such as from "a=1,,b=2", or pairs without '=', are skipped.
                 ParamList.Clear();
                 if (string.IsNullOrEmpty(value)) return;
-                List<string> prs = value.Split(',').ToList();
-                foreach (string pr in prs)
+                foreach (string pr in value.Split(','))
                 {
                     if(pr.Contains('='))
                         ParamList.Add(pr.Split('=')[0], pr.Split('=')[1]);
@@ -70,15 +68,12 @@ namespace Domain.ReaderManager
                 List<int> targets = new List<int>();
                 if(ParamList.ContainsKey("ReaderId"))
                 {
-                    int newVal = 0;
-                    string val = ParamList["ReaderId"];
-                    if (int.TryParse(val, out newVal))
-                        targets.Add(newVal);
+                    if (int.TryParse(ParamList["ReaderId"], out int reader))
+                        targets.Add(reader);
                 }
                 if (ParamList.ContainsKey("Readers"))
                 {
-                    string[] values = ParamList["Readers"].Split('/');
-                    foreach (string v in values)
+                    foreach (string v in ParamList["Readers"].Split('/'))
                         if (int.TryParse(v, out int reader))
                             targets.Add(reader);
                 }
@@ -107,14 +102,12 @@ namespace Domain.ReaderManager
         /// </summary>
         public string ToXml()
         {
-            string pars = Params;
-
             string res = "<?xml version=\"1.0\" encoding=\"UTF-8\"?>";
             res += "<msg>";
             res += "<sender>" + SecurityElement.Escape(Sender) + "</sender>";
             res += "<target>" + SecurityElement.Escape(Target) + "</target>";
             res += "<command>" + Command + "</command>";
-            res += "<params>" + SecurityElement.Escape(pars) + "</params>";
+            res += "<params>" + SecurityElement.Escape(Params) + "</params>";
             res += "</msg>";
             return res;
         }
@@ -129,8 +122,7 @@ namespace Domain.ReaderManager
         {
             get
             {
-                var list= ParamList["KeyList"].Split('/').ToList();
-                return list;
+                return ParamList["KeyList"].Split('/').ToList();
             }
         }
 
