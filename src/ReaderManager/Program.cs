@@ -15,10 +15,10 @@ namespace ReaderManager
             worker.Start();
             // Main blocks on ReadLine; when it returns, the process ends without stopping the
             // worker.
-            System.Console.WriteLine("Working, press ENTER to quit...");
+            Console.WriteLine("Working, press ENTER to quit...");
 
             //Quit loop on ENTER
-            System.Console.ReadLine();
+            Console.ReadLine();
         }
 
         //Worker instance
